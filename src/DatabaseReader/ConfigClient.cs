@@ -393,7 +393,7 @@ namespace IconFinder.DatabaseReader
         #endregion
 
         /// <summary>
-        /// Always returns 0; configObject stays null for any type other than DatabaseSettings.
+        /// Always returns 0; configObject stays null for any type other than DataBases.
         /// </summary>
         public static long Transform(ConfigValues config, ConfigType configType, out object configObject)
         {
@@ -401,7 +401,7 @@ namespace IconFinder.DatabaseReader
             switch (configType)
             {
 
-                case ConfigType.DatabaseSettings:
+                case ConfigType.DataBases:
                     {
                         TransformDatabases(config, out configObject);
                         break;

@@ -28,9 +28,7 @@ namespace IconFinder.DatabaseReader
                 {
                     if (con.State == ConnectionState.Closed)
                     {
-                        // Connects with GlobalVariables.ConnectionString; the ConnectionString
-                        // property set by callers is ignored.
-                        con.ConnectionString = GlobalVariables.ConnectionString;
+                        con.ConnectionString = ConnectionString;
                         con.Open();
                     }
                     SqlCommand cmd = new SqlCommand

@@ -13,7 +13,8 @@ namespace IconFinder.DatabaseReader
         Archive = 2,
         Instrumentation = 3,
         AlwaysOnSecondaryDatabase = 4,
-        Other = 5
+        Other = 5,
+        Repository = 6
     }
     public enum ConfigType
     {
