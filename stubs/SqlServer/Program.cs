@@ -109,7 +109,7 @@ static class Tds
                     Send(stream, reply.ToArray());
                 }
             }
-            catch (Exception ex) when (ex is IOException || ex is EndOfStreamException)
+            catch (IOException)
             {
             }
         }
@@ -160,7 +160,7 @@ static class Tds
             {
                 string name = Encoding.Unicode.GetString(r.ReadBytes(2 * r.ReadByte()));
                 r.ReadByte();
-                values.Add(new KeyValuePair<string, object>(name.StartsWith('@') || name == "" ? name : "@" + name, ReadValue(r)));
+                values.Add(new KeyValuePair<string, object>(name.StartsWith('@') ? name : "@" + name, ReadValue(r)));
             }
         }
         catch (NotSupportedException ex)
@@ -241,7 +241,7 @@ static class Tds
                         types[i] = reader.GetDataTypeName(i);
             }
             for (int i = 0; i < types.Length; i++)
-                types[i] = Kind(types[i] ?? TypeName(reader, i));
+                types[i] = Kind(types[i] ?? reader.GetDataTypeName(i));
 
             w.Write((byte)0x81);
             w.Write((ushort)types.Length);
@@ -267,12 +267,6 @@ static class Tds
             if (w != null)
                 Error(w, ex.Message);
         }
-    }
-
-    static string TypeName(SqliteDataReader reader, int ordinal)
-    {
-        try { return reader.GetDataTypeName(ordinal); }
-        catch (InvalidOperationException) { return "nvarchar"; }
     }
 
     // Column kinds: "8", "4", "2" integers of that size, "B" bit, "d" datetime, "x" binary, "n" text.
