@@ -118,6 +118,10 @@ namespace IconFinder.Tests
             Assert.False(lstDatabases.Single(d => d.ConfigKey == "TRAINING").Primary);
             Assert.Equal("Data Source=127.0.0.1,1433;Initial Catalog=TRAINING;User ID=sa;Password=stand-in", lstDatabases.Single(d => d.ConfigKey == "TRAINING").ConfigValue);
 
+            string strValue;
+            Assert.Equal(0, ConfigClient.GetValue("training", out strValue, "Databases", "NA"));
+            Assert.Equal("Data Source=127.0.0.1,1433;Initial Catalog=TRAINING;User ID=sa;Password=stand-in", strValue);
+
             ApplicationContexts.CustomerCode = "0";
             Assert.Equal(1, DBSettings.LoadDatabases(0, out lstDatabases, out strErrorMessage));
             Assert.Equal("Practice does not exists with code as 0", strErrorMessage);

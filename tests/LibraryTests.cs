@@ -20,6 +20,7 @@ namespace IconFinder.Tests
         }
 
         [Theory]
+        [InlineData("<Databases", "The DBSettings.xml file is not exists. Please contact System Administrator.")]
         [InlineData("<Settings PracticeCode='1'><Connectionstring>Data Source=a</Connectionstring></Settings>", "The database configuration in DBSettings.xml file is not correct. Please contact System Administrator.")]
         [InlineData("<Databases PracticeCode='1'><Connectionstring> </Connectionstring></Databases>", "The connection string does not exists in DBSettings.xml file . Please contact System Administrator.")]
         [InlineData("<Databases><Connectionstring>Data Source=a</Connectionstring></Databases>", "The practice code does not exists in DBSettings.xml file . Please contact System Administrator.")]
@@ -64,6 +65,9 @@ namespace IconFinder.Tests
                 Assert.Equal(new[] { "SERVER", "FOLDER" }, objValues.Keys.Select(k => k.ConfigKey));
                 Assert.Equal("Report Server", objValues.Keys[0].ConfigValue);
                 Assert.Equal("SUBFOLDER", objValues.Keys[1].ChildKeys.Single().ConfigKey);
+
+                Assert.Equal(0, ConfigClient.GetValue("SERVER", "Reports", "NA", out objValues));
+                Assert.Equal("Report Server", objValues.Keys[0].ConfigValue);
             }
             finally
             {
@@ -84,12 +88,14 @@ namespace IconFinder.Tests
                     new ConfigKeys { ConfigKeyId = 4, ConfigKey = "PRIMARY", ConfigValue = "1", ParentConfigKeyId = 1 },
                     new ConfigKeys { ConfigKeyId = 5, ConfigKey = "ARCHIVE", ConfigValue = "Data Source=archive" },
                     new ConfigKeys { ConfigKeyId = 6, ConfigKey = "INSTRUMENTATIONDATABASE", ConfigValue = "Data Source=instrumentation" },
+                    new ConfigKeys { ConfigKeyId = 7, ConfigKey = "PRIMARY", ConfigValue = "0", ParentConfigKeyId = 5 },
                 }
             };
             object objDatabases;
             Assert.Equal(0, ConfigClient.Transform(objConfigValues, ConfigType.DataBases, out objDatabases));
 
             List<DatabaseObject> lstDatabases = ((IList<DatabaseObject>)objDatabases).ToList();
+            Assert.Equal(new[] { "MAIN", "ARCHIVE" }, lstDatabases.Select(d => d.ConfigKey));
             DatabaseObject objMain = lstDatabases.Single(d => d.ConfigKey == "MAIN");
             Assert.Equal("Main practice", objMain.DisplayName);
             Assert.Equal(DatabaseType.Repository, objMain.Type);

@@ -51,7 +51,13 @@ namespace IconFinder.Tests
         [Fact]
         public void Main_WithoutArguments_AsksForTheIconDirectory()
         {
-            ProcessStartInfo objStartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FilesDetailsFinder.exe") + "\"")
+            // A copy of the program whose DBSettings.xml makes an opened window log its message.
+            string strFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string strFile in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+                File.Copy(strFile, Path.Combine(strFolder, Path.GetFileName(strFile)));
+            File.Delete(Path.Combine(strFolder, "Medtech.Global.log"));
+            File.WriteAllText(Path.Combine(strFolder, "DBSettings.xml"), "<Databases />");
+            ProcessStartInfo objStartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(strFolder, "FilesDetailsFinder.exe") + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -63,6 +69,7 @@ namespace IconFinder.Tests
                     objProcess.Kill();
                 Assert.True(blnExited);
                 Assert.Contains("Please pass Icon Directory as Arguement", objProcess.StandardOutput.ReadToEnd());
+                Assert.False(File.Exists(Path.Combine(strFolder, "Medtech.Global.log")));
             }
         }
     }

@@ -111,9 +111,11 @@ namespace IconFinder.BAL
                         Image.GetThumbnailImageAbort myCallback = new Image.GetThumbnailImageAbort(GetThumbnailImage);
                         // The image is forced to 32×32 whatever its aspect ratio, so a 64×32
                         // source gets squeezed horizontally.
-                        objImg = objImg.GetThumbnailImage(32, 32, myCallback, IntPtr.Zero);
+                        using (Image objSource = objImg)
+                            objImg = objSource.GetThumbnailImage(32, 32, myCallback, IntPtr.Zero);
 
-                        objImg.Save(objMemoryStream, System.Drawing.Imaging.ImageFormat.Gif);
+                        using (objImg)
+                            objImg.Save(objMemoryStream, System.Drawing.Imaging.ImageFormat.Gif);
 
                         byte[] arrImage = objMemoryStream.ToArray();
                         Console.WriteLine(string.Format("Processing {0}", f.Name));

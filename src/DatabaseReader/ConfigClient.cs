@@ -190,9 +190,17 @@ namespace IconFinder.DatabaseReader
                 {
                     ConfigManager objConfigManager = new ConfigManager();
                     objConfigManager.ConnectionString = ServerContext.ConfigManagerConnectionString;
+                    IList<ConfigValues> lstReadValues;
+                    ConfigClient.error = objConfigManager.Get(objConfigSettings, out lstReadValues);
+                    objConfigKey = lstReadValues.SelectMany(v => v.Keys).FirstOrDefault(k => k.ConfigKey == objConfigSettings.ConfigKey);
+                    if (objConfigKey != null)
+                    {
+                        objConfigSettings.ConfigValue = objConfigKey.ConfigValue;
+                        objConfigSettings.IsEncrypted = objConfigKey.IsEncrypted;
+                    }
 
-                    // objConfigSettings.ConfigValue is never set in this method, so this branch
-                    // adds nothing and the shared static error is returned.
+                    // A key that the database does not hold leaves the value empty and is not
+                    // cached; the code from ConfigManager.Get is returned.
                     if (!string.IsNullOrEmpty(objConfigSettings.ConfigValue))
                     {
                         if (objConfigSettings.IsEncrypted == 1)
@@ -244,8 +252,8 @@ namespace IconFinder.DatabaseReader
 
 
 
-                // The names are normalised before the cache search; configkey is matched without
-                // upper-casing, unlike the other overload.
+                // The names and configkey are normalised before the cache search, as in the other
+                // overload.
                 objConfigValues.ModuleName = moduleName = moduleName.ToUpper().Trim();
                 objConfigValues.SubModuleName = subModuleName = subModuleName.ToUpper().Trim();
                 objConfigValues.CustomerId = ServerContext.CustomerId;
@@ -257,14 +265,15 @@ namespace IconFinder.DatabaseReader
                         var objValue = lstConfigValues.Find(s => s.ModuleName == moduleName && s.SubModuleName == subModuleName);
                         if (objValue != null && objValue.Keys != null && objValue.Keys.Count > 0)
                         {
-                            var objKey = objValue.Keys.Find(k => k.ConfigKey == configkey);
+                            var objKey = objValue.Keys.Find(k => k.ConfigKey == configkey.ToUpper().Trim());
                             if (objKey != null && !string.IsNullOrWhiteSpace(objKey.ConfigValue))
                             {
                                 if (objKey.IsEncrypted == 1)
                                 {
-                                    // Decrypts the cached object in place, so a second call would
-                                    // decrypt the plaintext again.
+                                    // Decrypts the cached object in place and marks it plain, so a
+                                    // second call does not decrypt the plaintext again.
                                     objKey.ConfigValue = EncrypDecrypt.Decrypt(objKey.ConfigValue, true);
+                                    objKey.IsEncrypted = 0;
 
                                 }
                                 objConfigValues.Keys.Add(objKey);
@@ -334,7 +343,7 @@ namespace IconFinder.DatabaseReader
             {
                 if (config.Keys != null && config.Keys.Count > 0)
                 {
-                    var keys = config.Keys.FindAll(k => k.ConfigKey != "INSTRUMENTATIONDATABASE" && k.ConfigKey != "SECONDARYREADABLEDATABASE");
+                    var keys = config.Keys.FindAll(k => k.ParentConfigKeyId == 0 && k.ConfigKey != "INSTRUMENTATIONDATABASE" && k.ConfigKey != "SECONDARYREADABLEDATABASE");
                     foreach (var key in keys)
                     {
                         dataBaseConfig = new DatabaseObject();
@@ -346,7 +355,7 @@ namespace IconFinder.DatabaseReader
                         var childkeys = config.Keys.FindAll(k => k.ParentConfigKeyId == key.ConfigKeyId);
                         if (childkeys != null && childkeys.Count > 0)
                         {
-                            dataBaseConfig.Primary = true;
+                            dataBaseConfig.Primary = false;
                             foreach (var childkey in childkeys)
                             {
                                 switch (childkey.ConfigKey)

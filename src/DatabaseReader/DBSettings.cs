@@ -30,9 +30,18 @@ namespace IconFinder.DatabaseReader
             string path = filePath;
          
 
-            // XDocument.Load throws on a missing file or malformed XML instead of returning false;
-            // showErrMsg is not read.
-            XDocument xmlDoc = XDocument.Load(path);
+            // A missing file or malformed XML returns false with the file message; showErrMsg is
+            // not read.
+            XDocument xmlDoc;
+            try
+            {
+                xmlDoc = XDocument.Load(path);
+            }
+            catch (Exception)
+            {
+                errorMessage = DBSettingFileDoesNotExist;
+                return false;
+            }
             XElement databases = xmlDoc.Element("Databases");
 
             if (databases == null)
@@ -152,8 +161,8 @@ namespace IconFinder.DatabaseReader
             else if (objConfigClients.Count == 0)
                 return false;
             var configConnKeys = ServerContext.ConfigManagerConnectionString.Split(';');
-            // String.Split always returns at least one element, so these Length == 0 checks never
-            // fire.
+            // String.Split always returns at least one element, so this Length == 0 check never
+            // fires.
             if (configConnKeys.Length == 0)
                 return false;
             else
@@ -173,7 +182,8 @@ namespace IconFinder.DatabaseReader
 
                         dicConnString = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                         isConnSame = true;
-                        var configKeys = item.ConfigValue.Split(';');
+                        sbVal.Clear();
+                        var configKeys = item.ConfigValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         if (configKeys.Length == 0)
                         {
                             return false;
@@ -207,9 +217,7 @@ namespace IconFinder.DatabaseReader
                             else
                                 sbVal.Append(keyVal[1].ToLower());
 
-                            // ContainsValue checks the value against any key, so "server=x"
-                            // matches if x appears under any other key.
-                            if (!dicConnString.ContainsKey(keyVal[0].ToLower()) || !dicConnString.ContainsValue(sbVal.ToString()))
+                            if (!dicConnString.ContainsKey(keyVal[0].ToLower()) || dicConnString[keyVal[0].ToLower()] != sbVal.ToString())
                             {
                                 isConnSame = false;
                                 break;

@@ -12,9 +12,9 @@ namespace FilesDetailsFinder
         [STAThread]
         static void Main(string[] args)
         {
-            // All six positional arguments are read once any are given, so fewer than six throws
-            // IndexOutOfRangeException before the window opens.
-            if (args.Length > 0)
+            // All six positional arguments are read; with fewer the usage message is printed and
+            // the window is not opened.
+            if (args.Length > 5)
             {
                 GlobalVariables.ImgDirectory = Convert.ToString(args[0]);
                 GlobalVariables.IconKey = Convert.ToString(args[1]);
@@ -26,9 +26,8 @@ namespace FilesDetailsFinder
             else
             {
                 Console.WriteLine("Please pass Icon Directory as Arguement");
-                // Application.Exit does not stop Main here, so the window is still shown with the
-                // globals left unset.
                 Application.Exit();
+                return;
             }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
