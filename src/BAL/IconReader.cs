@@ -21,8 +21,7 @@ namespace IconFinder.BAL
         private DirectoryInfo objDirectory;
         public FileInfo[] ReadFiles()
         {
-            FileInfo[] FileNames = objDirectory.GetFiles();
-            return FileNames;
+            return objDirectory.GetFiles();
         }
 
         /// <summary>

@@ -36,7 +36,6 @@ namespace IconFinder.DatabaseReader
         public static long GetValues(string moduleName, string subModuleName, out IList<ConfigValues> objConfigValuesList)
         {
 
-            List<ConfigValues> lstConfigValues = null;
             objConfigValuesList = new List<ConfigValues>();
             try
             {
@@ -49,7 +48,6 @@ namespace IconFinder.DatabaseReader
                 objConfigSettings.ModuleName = moduleName.ToUpper().Trim();
                 objConfigSettings.SubModuleName = subModuleName.ToUpper().Trim();
                 objConfigSettings.CustomerId = ServerContext.CustomerId;
-                var key = objConfigSettings.ModuleName + objConfigSettings.SubModuleName;
 
                 ConfigManager objConfigManager = new ConfigManager();
                 objConfigManager.ConnectionString = ServerContext.ConfigManagerConnectionString;
@@ -77,20 +75,20 @@ namespace IconFinder.DatabaseReader
                 return result;
             }
 
-            catch (FileNotFoundException fe)
+            catch (FileNotFoundException)
             {
 
                 return ErrorConstants.DBSettingsFileNotFound;
             }
 
-            catch (FormatException fe)
+            catch (FormatException)
             {
 
                 return ErrorConstants.DecryptError;
             }
 
 
-            catch (Exception ex)
+            catch (Exception)
             {
                 return ErrorConstants.ConfigClientException;
             }
@@ -135,7 +133,6 @@ namespace IconFinder.DatabaseReader
         {
             value = string.Empty;
             var lstConfigValues = new List<ConfigValues>();
-            ConfigValues objConfigValue = null;
             ConfigKeys objConfigKey = null;
             try
             {
@@ -226,7 +223,7 @@ namespace IconFinder.DatabaseReader
             {
                 return ErrorConstants.DBSettingsFileNotFound;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return ErrorConstants.ConfigClientException;
             }
@@ -301,7 +298,7 @@ namespace IconFinder.DatabaseReader
                 return ErrorConstants.DBSettingsFileNotFound;
             }
 
-            catch (Exception ex)
+            catch (Exception)
             {
                 return ErrorConstants.ConfigClientException;
             }
@@ -337,7 +334,6 @@ namespace IconFinder.DatabaseReader
         {
             DatabaseObject dataBaseConfig = null;
             IList<DatabaseObject> dataBaseConfigValues = new List<DatabaseObject>();
-            string primaryDataBase = string.Empty;
             configObject = dataBaseConfigValues;
             if (config != null)
             {

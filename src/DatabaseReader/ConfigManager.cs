@@ -17,7 +17,6 @@ namespace IconFinder.DatabaseReader
         {
             objConfigValuesList = new List<ConfigValues>();
             ConfigKeys objConfigKey = null;
-            ConfigKeys objConfigKeyParent = null;
             // Only DATABASES rows that are encrypted and non-empty come back; parentid is the
             // row's own id when it has an active-or-not child named Primary.
             var sqlString = " SELECT \r\n\t\t\t V.ID,\r\n\t\t\t V.[CONFIGKEY],    \r\n             V.[CONFIGVALUE],    \r\n             V.[ISENCRYPTED], \r\n             (select parentid from configkey where parentid=v.id and configkey = 'Primary') as parentid    \r\n      FROM   [dbo].[CONFIGKEY] V    \r\n             INNER JOIN [dbo].[CONFIG] M    \r\n                     ON V.[CONFIGID] = M.[ID]    \r\n      WHERE  M.[MODULENAME] = 'DATABASES'    \r\n             AND M.[APPTYPE] = 'Windows'    \r\n             AND M.[ISACTIVE] = 1    \r\n             AND V.[ISACTIVE] = 1    \r\n\t\t\t AND M.[CUSTOMERID] = @CustomerId    \r\n\t\t\t AND V.[IsEncrypted]   = 1\r\n\t\t\t AND V.[ConfigValue]   <> ''";
@@ -71,7 +70,7 @@ namespace IconFinder.DatabaseReader
                 }
                 return 0;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return ErrorConstants.ConfigManagerException;
             }

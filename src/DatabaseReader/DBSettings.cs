@@ -27,7 +27,6 @@ namespace IconFinder.DatabaseReader
         public static bool ValidateDBSetting(bool showErrMsg, string filePath, out string errorMessage)
         {
             errorMessage = string.Empty;
-            string path = filePath;
          
 
             // A missing file or malformed XML returns false with the file message; showErrMsg is
@@ -35,7 +34,7 @@ namespace IconFinder.DatabaseReader
             XDocument xmlDoc;
             try
             {
-                xmlDoc = XDocument.Load(path);
+                xmlDoc = XDocument.Load(filePath);
             }
             catch (Exception)
             {
@@ -99,7 +98,6 @@ namespace IconFinder.DatabaseReader
              ApplicationContexts.CustomerId = CustomerCode;
 
             IList<ConfigValues> configValues = null;
-            var configClients = new List<DatabaseObject>();
             DatabaseObject dataBaseConfig = null;
             dataBaseConfigValues = new List<DatabaseObject>();
             if (ApplicationContexts.CustomerId > 0)
