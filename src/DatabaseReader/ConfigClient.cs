@@ -155,9 +155,9 @@ namespace IconFinder.DatabaseReader
 
                 // When the bulk cache exists it answers every lookup: a missing key returns 0 with
                 // an empty value rather than falling back.
-                if (Caching.IsCacheExists("AllConfigKeys"))
+                if (Caching.IsCacheExists(ConfigConstants.AllConfigCacheKey))
                 {
-                    lstConfigValues = Caching.GetItem("AllConfigKeys") as List<ConfigValues>;
+                    lstConfigValues = Caching.GetItem(ConfigConstants.AllConfigCacheKey) as List<ConfigValues>;
                     if (lstConfigValues != null && lstConfigValues.Count > 0)
                     {
                         var objValue = lstConfigValues.Find(s => s.ModuleName == objConfigSettings.ModuleName && s.SubModuleName == objConfigSettings.SubModuleName);
@@ -254,9 +254,9 @@ namespace IconFinder.DatabaseReader
                 objConfigValues.ModuleName = moduleName = moduleName.ToUpper().Trim();
                 objConfigValues.SubModuleName = subModuleName = subModuleName.ToUpper().Trim();
                 objConfigValues.CustomerId = ServerContext.CustomerId;
-                if (Caching.IsCacheExists("AllConfigKeys"))
+                if (Caching.IsCacheExists(ConfigConstants.AllConfigCacheKey))
                 {
-                    lstConfigValues = (Caching.GetItem("AllConfigKeys") as List<ConfigValues>);
+                    lstConfigValues = Caching.GetItem(ConfigConstants.AllConfigCacheKey) as List<ConfigValues>;
                     if (lstConfigValues != null && lstConfigValues.Count > 0)
                     {
                         var objValue = lstConfigValues.Find(s => s.ModuleName == moduleName && s.SubModuleName == subModuleName);

@@ -3,8 +3,7 @@ namespace IconFinder.DatabaseReader
     public class ConfigConstants
     {
         /// <summary>
-        /// Key under which the whole list of ConfigValues is cached; ConfigClient uses the literal
-        /// string directly.
+        /// Key under which the whole list of ConfigValues is cached.
         /// </summary>
         public const string AllConfigCacheKey = "AllConfigKeys";   
     }
