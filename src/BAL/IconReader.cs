@@ -150,7 +150,7 @@ namespace IconFinder.BAL
                     catch (Exception ex)
                     {
                         // A failure on one file is logged and the loop moves on to the next file.
-                        logManager.LogMessage("File Skipped(Error in Processing) :" + ex.Message.ToString(), ex, Medtech.Global.LogManager.LogType.Error);
+                        logManager.LogMessage("File Skipped(Error in Processing) :" + ex.Message, ex, Medtech.Global.LogManager.LogType.Error);
                     }
                 }
 
@@ -165,7 +165,7 @@ namespace IconFinder.BAL
             catch (Exception ex)
             {
                 // Errors are logged and swallowed, so the caller carries on regardless.
-                logManager.LogMessage("Update Outbox Folder Error :" + ex.Message.ToString(), ex, Medtech.Global.LogManager.LogType.Error);
+                logManager.LogMessage("Update Outbox Folder Error :" + ex.Message, ex, Medtech.Global.LogManager.LogType.Error);
             }
         }
     }

@@ -369,7 +369,7 @@ namespace IconFinder.DatabaseReader
                                     case "PRIMARY":
                                         bool Primary;
                                         if (!String.IsNullOrEmpty(childkey.ConfigValue))
-                                            Primary = childkey.ConfigValue == "1" ? true : false;
+                                            Primary = childkey.ConfigValue == "1";
                                         else
                                             Primary = false;
 

@@ -16,12 +16,12 @@ namespace FilesDetailsFinder
             // the window is not opened.
             if (args.Length > 5)
             {
-                GlobalVariables.ImgDirectory = Convert.ToString(args[0]);
-                GlobalVariables.IconKey = Convert.ToString(args[1]);
-                GlobalVariables.Description = Convert.ToString(args[2]);
-                GlobalVariables.FormatCode = Convert.ToString(args[3]);
-                GlobalVariables.FORMTYPE = Convert.ToString(args[4]);
-                GlobalVariables.LAUNCHDATA = Convert.ToString(args[5]);
+                GlobalVariables.ImgDirectory = args[0];
+                GlobalVariables.IconKey = args[1];
+                GlobalVariables.Description = args[2];
+                GlobalVariables.FormatCode = args[3];
+                GlobalVariables.FORMTYPE = args[4];
+                GlobalVariables.LAUNCHDATA = args[5];
             }
             else
             {
