@@ -51,7 +51,7 @@ namespace IconFinder.BAL
         /// Abort callback for GetThumbnailImage. Returning false means the thumbnail is never
         /// cancelled.
         /// </summary>
-        bool GetThumbnailImage()
+        bool ThumbnailImageAbort()
         {
             return false;
         }
@@ -107,7 +107,7 @@ namespace IconFinder.BAL
                         Image objImg = FromFile(f.FullName);
 
                         MemoryStream objMemoryStream = new MemoryStream();
-                        Image.GetThumbnailImageAbort myCallback = new Image.GetThumbnailImageAbort(GetThumbnailImage);
+                        Image.GetThumbnailImageAbort myCallback = new Image.GetThumbnailImageAbort(ThumbnailImageAbort);
                         // The image is forced to 32×32 whatever its aspect ratio, so a 64×32
                         // source gets squeezed horizontally.
                         using (Image objSource = objImg)

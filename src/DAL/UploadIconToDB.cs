@@ -25,14 +25,14 @@ namespace IconFinder.DAL
                 strSQL = "select * from dbo.DYNAMICLAUNCH" +
                    " where ICONKEY = @Param1 AND LAUNCHPAGE='InternalOffice'";
 
-                var order = db.DYNAMICLAUNCH.SqlQuery(strSQL, new SqlParameter("Param1", IconKey)).FirstOrDefault<DYNAMICLAUNCH>();
+                var objLaunch = db.DYNAMICLAUNCH.SqlQuery(strSQL, new SqlParameter("Param1", IconKey)).FirstOrDefault<DYNAMICLAUNCH>();
                 // There are no braces here, so only the strSQL assignment depends on this if. The
                 // second query and the check after it always run.
-                if (order == null)
+                if (objLaunch == null)
                     strSQL = "SELECT * FROM dbo.DYNAMICLAUNCH " +
                         " WHERE ICONKEY IN (SELECT icon.iconKey from dbo.ICONS as icon where icon.iconKey=@Param1)";
-                    var order1 = db.DYNAMICLAUNCH.SqlQuery(strSQL, new SqlParameter("Param1", IconKey)).FirstOrDefault<DYNAMICLAUNCH>();
-                    if (order1 == null)
+                    var objIconLaunch = db.DYNAMICLAUNCH.SqlQuery(strSQL, new SqlParameter("Param1", IconKey)).FirstOrDefault<DYNAMICLAUNCH>();
+                    if (objIconLaunch == null)
                     {
                         bReturn = false;
                     }
@@ -72,9 +72,9 @@ namespace IconFinder.DAL
                 strSQL = "select * from dbo.ICONS" +
                    " where NAME = @Param1" +
                    " and FACTIVE=1";
-                var order = db.ICONS.SqlQuery(strSQL, new SqlParameter("Param1", strIconName)).FirstOrDefault<ICONS>();
+                var objIcon = db.ICONS.SqlQuery(strSQL, new SqlParameter("Param1", strIconName)).FirstOrDefault<ICONS>();
 
-                if (order == null)
+                if (objIcon == null)
                 {
                     bReturn = false;
                 }

@@ -166,9 +166,9 @@ namespace IconFinder.DatabaseReader
             else
             {
                 dicConnString = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                var primaryConfiguredDatabaseConnString = from str in objConfigClients
-                                                          where str.Type == DatabaseType.Repository && str.Primary
-                                                          select str;
+                var primaryConfiguredDatabaseConnString = from objDatabase in objConfigClients
+                                                          where objDatabase.Type == DatabaseType.Repository && objDatabase.Primary
+                                                          select objDatabase;
                 if (primaryConfiguredDatabaseConnString == null || primaryConfiguredDatabaseConnString.Count() == 0)
                 {
                     return false;
